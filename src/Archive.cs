@@ -112,16 +112,19 @@ public static class Archive
             zip.SetLevel(level);
             foreach (var (name, info) in items)
             {
-                // Only file entries are encrypted: a folder entry has no data to protect.
-                zip.Password = info is FileInfo ? password : null;
-                if (info is not FileInfo file)
+                if (info is FileInfo file)
                 {
-                    zip.PutNextEntry(new ZipEntry(name + "/") { DateTime = info.LastWriteTime });
-                    continue;
+                    zip.Password = password;
+                    zip.PutNextEntry(new ZipEntry(name) { DateTime = file.LastWriteTime, Size = file.Length, AESKeySize = password is null ? 0 : 256 });
+                    using var input = file.OpenRead();
+                    meter.Copy(input, zip);
                 }
-                zip.PutNextEntry(new ZipEntry(name) { DateTime = file.LastWriteTime, Size = file.Length, AESKeySize = password is null ? 0 : 256 });
-                using var input = file.OpenRead();
-                meter.Copy(input, zip);
+                else
+                {
+                    // A folder entry has no data to protect, so it is not encrypted.
+                    zip.Password = null;
+                    zip.PutNextEntry(new ZipEntry(name + "/") { DateTime = info.LastWriteTime });
+                }
             }
         }
         progress?.Report(100);
