@@ -15,27 +15,27 @@ public partial class App : Application
     protected override async void OnStartup(StartupEventArgs e)
     {
         base.OnStartup(e);
-        var a = e.Args;
-        if (a.Length == 1 && a[0] == "setdefault")              // 「기본 프로그램」 설정을 연다
+        var args = e.Args;
+        if (args.Length == 1 && args[0] == "setdefault")              // 「기본 프로그램」 설정을 연다
         {
             Defaults.OpenSettings();
             // No window is ever shown on this path, so the process would otherwise keep running.
             Shutdown();
             return;
         }
-        if (a.Length >= 2 && a[0] is "x" or "xh" or "c" or "cd") // 쉘 메뉴의 백그라운드 작업 ("cd" = 옵션을 고를 대화상자부터)
+        if (args.Length >= 2 && args[0] is "x" or "xh" or "c" or "cd") // 쉘 메뉴의 백그라운드 작업 ("cd" = 옵션을 고를 대화상자부터)
         {
             // Trimming the trailing backslash lets a folder path yield its parent and its own
             // name, not an empty name.
-            try { await Cli(a[0], Path.GetFullPath(a[1]).TrimEnd('\\')); }
+            try { await Cli(args[0], Path.GetFullPath(args[1]).TrimEnd('\\')); }
             catch (Exception ex) { MessageBox.Show(ex.Message, "ZipRush", MessageBoxButton.OK, MessageBoxImage.Error); }
             Shutdown();
             return;
         }
         // One archive argument or "open <path>" opens that file; anything else starts an empty
         // window.
-        var win = new MainWindow(a.Length == 1 && Archive.IsArchive(a[0]) ? a[0]
-                               : a.Length == 2 && a[0] == "open" ? a[1] : null);
+        var win = new MainWindow(args.Length == 1 && Archive.IsArchive(args[0]) ? args[0]
+                               : args.Length == 2 && args[0] == "open" ? args[1] : null);
         win.Closed += (_, _) => Shutdown();
         win.Show();
     }
@@ -46,7 +46,7 @@ public partial class App : Application
 
     static async Task Cli(string mode, string path)
     {
-        var fx = new ProgressWindow();
+        var progressWindow = new ProgressWindow();
         if (mode is "x" or "xh")
         {
             string? pwd = null;
@@ -63,7 +63,7 @@ public partial class App : Application
                         "ZipRush", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     return;
             }
-            await fx.Run("압축 푸는 중", Path.GetFileName(path),
+            await progressWindow.Run("압축 푸는 중", Path.GetFileName(path),
                 p => Archive.Extract(path, dst, pwd: pwd, progress: p));
         }
         else
@@ -82,7 +82,7 @@ public partial class App : Application
             }
             else
                 target = Archive.Unique(path, ".zip");
-            await fx.Run("압축 중", Path.GetFileName(target),
+            await progressWindow.Run("압축 중", Path.GetFileName(target),
                 p => Archive.Compress(new[] { path }, target, level, password, progress: p));
         }
     }
